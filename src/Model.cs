@@ -10,6 +10,11 @@ namespace GameSnake
     /// repeatedly, so nested Lock calls from the model thread do not block. Events fire on the
     /// model thread.
     /// </summary>
+    /// <summary>
+    /// remPoint is the tail point removed this tick, or null when the snake grew.
+    /// </summary>
+    delegate void MovementEventHandler(Point? remPoint);
+
     class Model : IDisposable
     {
         private readonly Random rnd = new((int)System.Diagnostics.Stopwatch.GetTimestamp());

@@ -8,7 +8,9 @@ namespace GameSnake
         [STAThread]
         static void Main()
         {
+#if NETCOREAPP3_0_OR_GREATER
             Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
