@@ -13,7 +13,13 @@ namespace GameSnake
         public Label Score;
         private IContainer components = null;
 
-        public FormScore() { InitializeComponent(); }
+        public FormScore()
+        {
+            InitializeComponent();
+            // Under Mono the caption that Text brings back after ControlBox=false is taken from the
+            // client area, which leaves 17 pixels for Score; the designed client size is restored.
+            ClientSize = new Size(157, 43);
+        }
 
         protected override void Dispose(bool disposing)
         {
