@@ -42,14 +42,17 @@ namespace GameSnake
         /// </summary>
         public static void RemoveOnShow(Form form)
         {
-            form.Shown += async (s, e) =>
+            form.Shown += (s, e) =>
             {
+                // TopMost needs a window manager; without one the new form would cover the splash.
                 splash?.BeginInvoke(new Action(splash.BringToFront));
-                var rest = minShowMS - (int)shownFor.ElapsedMilliseconds;
-                if (rest > 0) await Task.Delay(rest);
-                splash?.Invoke(new Action(splash.Close));
-                splash = null;
-                form.Activate();
+                var rest = Math.Max(0, minShowMS - (int)shownFor.ElapsedMilliseconds);
+                Task.Delay(rest).ContinueWith(_ =>
+                {
+                    splash?.Invoke(new Action(splash.Close));
+                    splash = null;
+                    form.BeginInvoke(new Action(form.Activate));
+                });
             };
         }
     }
