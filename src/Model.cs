@@ -6,15 +6,15 @@ using System.Threading;
 namespace GameSnake
 {
     /// <summary>
-    /// Moves the snake on its own thread. State is guarded by a Mutex, which one thread may take
-    /// repeatedly, so nested Lock calls from the model thread do not block. Events fire on the
-    /// model thread.
-    /// </summary>
-    /// <summary>
     /// remPoint is the tail point removed this tick, or null when the snake grew.
     /// </summary>
     delegate void MovementEventHandler(Point? remPoint);
 
+    /// <summary>
+    /// Moves the snake on its own thread. State is guarded by a Mutex, which one thread may take
+    /// repeatedly, so nested Lock calls from the model thread do not block. Events fire on the
+    /// model thread.
+    /// </summary>
     class Model : IDisposable
     {
         private readonly Random rnd = new((int)System.Diagnostics.Stopwatch.GetTimestamp());
