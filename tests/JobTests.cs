@@ -153,7 +153,7 @@ namespace GameSnake.Tests
         {
             using var game = new Game();
             Assert.Equal(40, game.Model.DelayMS);
-            var delays = new[] { 20, 10, 5, 2, 2 }.Select(_ => { game.Key(Keys.PageUp); return game.Model.DelayMS; });
+            var delays = Enumerable.Range(0, 5).Select(_ => { game.Key(Keys.PageUp); return game.Model.DelayMS; });
             Assert.Equal(new[] { 20, 10, 5, 2, 2 }, delays.ToArray());
             game.Key(Keys.PageDown);
             Assert.Equal(4, game.Model.DelayMS);
