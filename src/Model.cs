@@ -155,6 +155,7 @@ namespace GameSnake
         private void UnLock() => mLock.ReleaseMutex();
 
         private const uint minDelayMS = 2;
+        private const uint maxDelayMS = 1280;
         private readonly double stepSize = 1E-3;
         private readonly Point step;
         private readonly Point P0 = new(0.5, 0.5);
@@ -333,8 +334,8 @@ namespace GameSnake
         public void SpeedDown()
         {
             Lock();
-            // Each press doubles the pause, with no upper limit: 40 → 80 → 160 ms.
-            try { delayMS <<= 1; }
+            // Doubling stops at 1280 ms: 40 → 80 → … → 1280.
+            try { if ((delayMS <<= 1) > maxDelayMS) delayMS = maxDelayMS; }
             finally { UnLock(); }
         }
         /// <summary>

@@ -149,7 +149,7 @@ namespace GameSnake.Tests
         }
 
         [Fact]
-        public void Speed_PageUpHalvesThePauseDownToTwoAndPageDownDoublesIt()
+        public void Speed_PageUpHalvesThePauseDownToTwoAndPageDownDoublesItUpTo1280()
         {
             using var game = new Game();
             Assert.Equal(40, game.Model.DelayMS);
@@ -157,6 +157,8 @@ namespace GameSnake.Tests
             Assert.Equal(new[] { 20, 10, 5, 2, 2 }, delays.ToArray());
             game.Key(Keys.PageDown);
             Assert.Equal(4, game.Model.DelayMS);
+            for (int i = 0; i < 26; i++) game.Key(Keys.PageDown);
+            Assert.Equal(1280, game.Model.DelayMS);
         }
 
         [Fact]
