@@ -82,14 +82,19 @@ namespace GameSnake
             if (formClosed) return;
             Point? newFoodPoint = model.FoodPoint;
             // DinnerIsServed is raised while the model holds its lock. A synchronous Invoke would
-            // deadlock if Paint were waiting on that lock.
-            form?.BeginInvoke(new Action(() =>
+            // deadlock if Paint were waiting on that lock. BeginInvoke throws once the form's
+            // handle is gone; that is treated as closed.
+            try
             {
-                if (formClosed) return;
-                using var g = form.CreateGraphics();
-                DrawFood(g, oldFoodPoint!, false);
-                DrawFood(g, newFoodPoint!);
-            }));
+                form?.BeginInvoke(new Action(() =>
+                {
+                    if (formClosed) return;
+                    using var g = form.CreateGraphics();
+                    DrawFood(g, oldFoodPoint!, false);
+                    DrawFood(g, newFoodPoint!);
+                }));
+            }
+            catch { formClosed = true; }
         }
         private void modelMovementHandler(Point? remPoint)
         {
@@ -119,7 +124,8 @@ namespace GameSnake
         private void UpdateScore()
         {
             var str = model.SnakeLength.ToString();
-            formScore?.BeginInvoke(new Action(()=> formScore.Score.Text = str));
+            try { formScore?.BeginInvoke(new Action(()=> formScore.Score.Text = str)); }
+            catch { formClosed = true; }
         }
 
         private void modelGameOverHandler()
@@ -132,7 +138,8 @@ namespace GameSnake
         }
 
         /// <summary>
-        /// Detaching stops the model thread from posting to the form.
+        /// Detaching stops the model thread from posting to the form; the brush, the apple image
+        /// and the score window are released.
         /// </summary>
         public void Dispose() {
             form.Load -= formLoadHandler;
@@ -142,6 +149,7 @@ namespace GameSnake
             model.Movement -= modelMovementHandler;
             model.GameIsOver -= modelGameOverHandler;
             model.DinnerIsServed -= modelDinnerIsServedHandler;
+            hideBrush.Dispose(); foodImage.Dispose(); formScore.Dispose();
             GC.SuppressFinalize(this); 
         }
         ~View() { Dispose(); }
