@@ -29,8 +29,8 @@ namespace GameSnake
         /// </summary>
         public void Rotate(double angleRadian, double length) {
             if (angleRadian == 0) return;
-            double xn = x * (double)(Math.Cos(angleRadian)) + y * (double)Math.Sin(angleRadian);
-            double yn = y * (double)(Math.Cos(angleRadian)) - x * (double)Math.Sin(angleRadian);
+            double xn = x * Math.Cos(angleRadian) + y * Math.Sin(angleRadian);
+            double yn = y * Math.Cos(angleRadian) - x * Math.Sin(angleRadian);
             x = xn; y = yn; SetLen(length);
         }
         public double DistanceTo(Point p) {
